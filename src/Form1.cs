@@ -363,13 +363,14 @@ namespace Terminal_SDI12
                     // The first character, the address, is sent as typed because SDI-12 addresses
                     // are case-sensitive. The rest is uppercased, so "0m!" becomes "0M!". Empty
                     // text makes First() throw and nothing is sent. The text "ConfigMode" is never
-                    // sent, but the field is still cleared.
+                    // sent: it shows the Avançado button, and the field is still cleared.
                     SomeEvent(this, new SerialEventArgs(textBox_Envio.Text.First().ToString() + textBox_Envio.Text.Substring(1).ToUpper()));
                 }
                 catch
                 {
                 }
             }
+            if (textBox_Envio.Text == "ConfigMode") button_Avancado.Visible = true;
             textBox_Envio.Text = "";
             textBox_Envio.Focus();
         }
