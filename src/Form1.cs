@@ -249,10 +249,10 @@ namespace Terminal_SDI12
                 ++i;
 
                 SDI_Conectado.WaitOne(500);
-                Task.Delay(250);
+                await Task.Delay(250);
             } while ((Endereco_SDI_Valido.IsMatch(textBox_Endereco.Text) == false) && i < 3);
 
-            Task.Delay(500);
+            await Task.Delay(500);
 
             this.SDI_Connect = true;
         }
