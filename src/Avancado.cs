@@ -45,7 +45,7 @@ namespace Terminal_SDI12
             // 
             // textBox_Comando
             // 
-            this.textBox_Comando.Location = new System.Drawing.Point(12, 12);
+            this.textBox_Comando.Location = new System.Drawing.Point(12, 15);
             this.textBox_Comando.Name = "textBox_Comando";
             this.textBox_Comando.Size = new System.Drawing.Size(200, 20);
             this.textBox_Comando.TabIndex = 0;
@@ -57,7 +57,7 @@ namespace Terminal_SDI12
             this.button_enviar.Font = new System.Drawing.Font("Microsoft New Tai Lue", 9F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
             this.button_enviar.Location = new System.Drawing.Point(218, 12);
             this.button_enviar.Name = "button_enviar";
-            this.button_enviar.Size = new System.Drawing.Size(95, 20);
+            this.button_enviar.Size = new System.Drawing.Size(95, 25);
             this.button_enviar.TabIndex = 1;
             this.button_enviar.Text = "Enviar";
             this.button_enviar.UseVisualStyleBackColor = false;
@@ -68,7 +68,7 @@ namespace Terminal_SDI12
             this.AcceptButton = this.button_enviar;
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-            this.ClientSize = new System.Drawing.Size(325, 44);
+            this.ClientSize = new System.Drawing.Size(325, 49);
             this.Controls.Add(this.button_enviar);
             this.Controls.Add(this.textBox_Comando);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
