@@ -37,6 +37,22 @@ namespace Terminal_SDI12.Tests
             Wait.For(() => app.Enabled("button_SendData"), "the reply to be handled");
         }
 
+        /// <summary>Reads the open message box's text and closes it with OK.</summary>
+        string CloseMessageBox()
+        {
+            Form box = app.OpenForm<Form>(f => f.GetType().Name == "MessageBoxForm");
+            var text = (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+            app.Ui(() => box.DialogResult = DialogResult.OK);
+            return text;
+        }
+
+        void AnswerAddressDialog(string address)
+        {
+            app.ClickAndLeave("button_ChangeAddress");
+            Form dialog = app.OpenForm<Form>(f => f.Text == "Endereço");
+            app.Ui(() => { dialog.Controls.OfType<TextBox>().Single().Text = address; dialog.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick(); });
+        }
+
         [Fact]
         public void StartsWithCommandsDisabledAndTheStartUpWindowClosesByItself()
         {
@@ -80,9 +96,7 @@ namespace Terminal_SDI12.Tests
         {
             app.Ui(() => app.Get<ComboBox>("comboBoxPortaSerial").SelectedIndex = 0);
             app.ClickAndLeave("buttonConectar");
-            Form box = app.OpenForm<Form>(f => f.GetType().Name == "MessageBoxForm");
-            Assert.Equal("Porta serial não disponível ", box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-            app.Ui(() => box.DialogResult = DialogResult.OK);
+            Assert.Equal("Porta serial não disponível ", CloseMessageBox());
             Assert.False(app.Get<SerialPort>("serialPort1").IsOpen);
             Assert.False(app.Enabled("button_QueryAddress"));
         }
@@ -150,16 +164,10 @@ namespace Terminal_SDI12.Tests
         public void ChangeAddressSendsTheNewAddressAndRejectsAnInvalidOne()
         {
             app.Connect();
-            app.ClickAndLeave("button_ChangeAddress");
-            Form dialog = app.OpenForm<Form>(f => f.Text == "Endereço");
-            app.Ui(() => { dialog.Controls.OfType<TextBox>().Single().Text = "#"; dialog.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick(); });
-            Form box = app.OpenForm<Form>(f => f.GetType().Name == "MessageBoxForm");
-            Assert.Equal("Endereço SDI-12 Inválido", box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
-            app.Ui(() => box.DialogResult = DialogResult.OK);
+            AnswerAddressDialog("#");
+            Assert.Equal("Endereço SDI-12 Inválido", CloseMessageBox());
 
-            app.ClickAndLeave("button_ChangeAddress");
-            dialog = app.OpenForm<Form>(f => f.Text == "Endereço");
-            app.Ui(() => { dialog.Controls.OfType<TextBox>().Single().Text = "5"; dialog.Controls.OfType<Button>().Single(b => b.Name == "okButton").PerformClick(); });
+            AnswerAddressDialog("5");
             WaitForCommand("0A5!");
             Wait.For(() => app.Ui(() => app.Get<TextBox>("textBox_Endereco").Text) == "5", "the address box to show 5");
             Assert.Equal(new[] { "?!", "0A5!" }, sensor.Commands);
