@@ -322,8 +322,9 @@ namespace Terminal_SDI12
 
                     case (int)SDIStatus.Measurement:
                         // Characters 1 to 3 of the measurement reply are the wait in seconds. For
-                        // example, "00053" gives "005", so the timer is set to 5000 ms.
-                        timer_SDI.Interval = int.Parse(s.Substring(1, 3)) * 1000;
+                        // example, "00053" gives "005", so the timer is set to 5000 ms. A wait of
+                        // "000" means the data is ready now, so the timer ticks at once.
+                        timer_SDI.Interval = Math.Max(1, int.Parse(s.Substring(1, 3)) * 1000);
                         this.Invoke(new Action(() => { timer_SDI.Enabled = true; }));
                         // The next line received (the service request) makes the
                         // WaitServiceRequest branch ask for the data at once.
@@ -331,7 +332,7 @@ namespace Terminal_SDI12
                         break;
 
                     case (int)SDIStatus.Concurrent:
-                        timer_SDI.Interval = int.Parse(s.Substring(1, 3)) * 1000;
+                        timer_SDI.Interval = Math.Max(1, int.Parse(s.Substring(1, 3)) * 1000);
                         this.Invoke(new Action(() => { timer_SDI.Enabled = true; }));
                         // The status stays Concurrent, so only timer_SDI_Tick collects the data.
                         break;

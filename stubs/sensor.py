@@ -6,8 +6,9 @@ Makes a pseudo-terminal and links the program's end of it at a port name that Mo
 to "!" and answers them for its current address (0 at start), each reply ending in CR LF:
 ?! and a! -> a; aI! -> identification; aAb! -> b (now answers to b); aM! -> a0053, then the
 service request a once the measurement is done, after about a second; aC! -> a00203; aD0! -> a
-and the values of the last measurement. Other commands, and commands for another address, get
-no reply. Prints each command it reads and each reply.
+and the values of the last measurement. With "ready" after the path, measurements are ready at once:
+aM! -> a0003 and aC! -> a00003, with no service request. Other commands, and commands for another
+address, get no reply. Prints each command it reads and each reply.
 """
 import os
 import random
@@ -17,6 +18,7 @@ import threading
 import tty
 
 link = sys.argv[1] if len(sys.argv) > 1 else "/dev/ttyUSB0"
+ready = sys.argv[2:3] == ["ready"]
 address = "0"
 values = []
 
@@ -48,11 +50,12 @@ def answer(command):
         reply(address)
     elif body == "M":
         values = measure(3)
-        reply(address + "005" + "3")
-        threading.Timer(1.0, reply, [address]).start()
+        reply(address + ("000" if ready else "005") + "3")
+        if not ready:
+            threading.Timer(1.0, reply, [address]).start()
     elif body == "C":
         values = measure(3)
-        reply(address + "002" + "03")
+        reply(address + ("000" if ready else "002") + "03")
     elif body == "D0":
         reply(address + "".join(values))
 

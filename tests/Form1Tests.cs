@@ -197,6 +197,24 @@ namespace Terminal_SDI12.Tests
         }
 
         [Fact]
+        public void MeasurementsAnnouncingNoWaitAskForTheDataAtOnce()
+        {
+            sensor.Stop();
+            using (var ready = new Sensor("ready"))
+            {
+                app.Connect();
+                app.Click("button_StartMeasurement");
+                Wait.For(() => ready.Replies.Length == 3, "the data reply to 0M!");
+                Assert.Equal(new[] { "?!", "0M!", "0D0!" }, ready.Commands);
+                WaitHandled(Regex.Escape(ready.Replies.Last()));
+
+                app.Click("button_ConcurrentMeasurement");
+                Wait.For(() => ready.Replies.Length == 5, "the data reply to 0C!");
+                Assert.Equal(new[] { "?!", "0M!", "0D0!", "0C!", "0D0!" }, ready.Commands);
+            }
+        }
+
+        [Fact]
         public void SendDataLogsTheDataReply()
         {
             app.Connect();

@@ -34,11 +34,11 @@ namespace Terminal_SDI12.Tests
         readonly Process process;
         readonly List<string> output = new List<string>();
 
-        public Sensor()
+        public Sensor(string options = "")
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "stubs", "sensor.py"))) root = Path.GetDirectoryName(root);
-            var start = new ProcessStartInfo("python3", "-u stubs/sensor.py " + Port) { WorkingDirectory = root, RedirectStandardOutput = true, UseShellExecute = false };
+            var start = new ProcessStartInfo("python3", "-u stubs/sensor.py " + Port + " " + options) { WorkingDirectory = root, RedirectStandardOutput = true, UseShellExecute = false };
             process = Process.Start(start);
             process.OutputDataReceived += (sender, e) => { if (e.Data != null) lock (output) output.Add(e.Data); };
             process.BeginOutputReadLine();
