@@ -260,7 +260,8 @@ namespace Terminal_SDI12
         #endregion
 
         /// <summary>
-        /// Runs on the serial port's worker thread, so every UI change goes through Invoke.
+        /// Runs on the serial port's worker thread, so every UI change goes through BeginInvoke:
+        /// closing the port on the UI thread waits for this handler, which must not wait for the UI.
         /// SDI_Answer is set before reading, so Manda_SDI stops retrying as soon as any bytes
         /// arrive, even if no full line follows. The buttons stay disabled until Recebe_SDI
         /// finishes, or until ReadLine fails after the 500 ms ReadTimeout.
@@ -269,7 +270,7 @@ namespace Terminal_SDI12
         {
             string resposta_;
             SDI_Answer.Set();
-            this.Invoke(new Action(() => { this.Desabilita_Botoes?.Invoke(this, EventArgs.Empty); }));
+            this.BeginInvoke(new Action(() => { this.Desabilita_Botoes?.Invoke(this, EventArgs.Empty); }));
 
             try
             {
@@ -284,7 +285,7 @@ namespace Terminal_SDI12
             }
             catch
             {
-                this.Invoke(new Action(() => { this.Habilita_Botoes?.Invoke(this, EventArgs.Empty); }));
+                this.BeginInvoke(new Action(() => { this.Habilita_Botoes?.Invoke(this, EventArgs.Empty); }));
                 SDI_Answer.Set();
                 serialPort1.DiscardInBuffer();
             }

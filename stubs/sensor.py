@@ -3,7 +3,8 @@
 
 Makes a pseudo-terminal and links the program's end of it at a port name that Mono lists
 (/dev/ttyUSB0 unless a path is given; the link is removed when it stops). It reads commands up
-to "!" and answers them for its current address (0 at start), each reply ending in CR LF:
+to "!" and answers them for its current address (0 at start), each reply ending in CR LF and sent
+as fast as a 1200-baud line carries it:
 ?! and a! -> a; aI! -> identification; aAb! -> b (now answers to b); aM! -> a0053, then the
 service request a once the measurement is done, after about a second; aC! -> a00203; aD0! -> a
 and the values of the last measurement. With "ready" after the path, measurements are ready at once:
@@ -15,6 +16,7 @@ import random
 import signal
 import sys
 import threading
+import time
 import tty
 
 link = sys.argv[1] if len(sys.argv) > 1 else "/dev/ttyUSB0"
@@ -24,8 +26,11 @@ values = []
 
 
 def reply(text):
+    """Sends text and CR LF at the pace of a 1200-baud line: a character every 10 bits."""
     print("reply: " + text, flush=True)
-    os.write(master, (text + "\r\n").encode("ascii"))
+    for byte in (text + "\r\n").encode("ascii"):
+        time.sleep(10 / 1200)
+        os.write(master, bytes([byte]))
 
 
 def measure(count):

@@ -155,6 +155,7 @@ namespace Terminal_SDI12.Tests
             app.Connect();
             app.Click("button_Acknowledge");
             WaitForCommand("0!");
+            WaitHandled(@"0!\s+0");
             app.Click("button_SendIdentification");
             WaitForCommand("0I!");
             WaitForLog("013STANDIN SDI12S100");
