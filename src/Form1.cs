@@ -526,6 +526,7 @@ namespace Terminal_SDI12
             inputBox.CancelButton = cancelButton;
             DialogResult result = inputBox.ShowDialog();
             input = textBox.Text;
+            inputBox.Dispose();
 
             AddressSet.Set();
             return result;
