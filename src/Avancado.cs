@@ -21,7 +21,7 @@ namespace Terminal_SDI12
         {
             if (serialPort.IsOpen)
             {
-                SomeEvent?.Invoke(this, new SerialEventArgs(textBox_Comando.Text));
+                SendCommand?.Invoke(this, new SerialEventArgs(textBox_Comando.Text));
             }
             textBox_Comando.Text = "";
         }
@@ -87,10 +87,10 @@ namespace Terminal_SDI12
 
         #endregion
 
-        #region Some event
+        #region Send command
 
-        public delegate void NewListEntryEventHandler(object sender, SerialEventArgs args);
-        public event NewListEntryEventHandler SomeEvent;
+        public delegate void SendCommandEventHandler(object sender, SerialEventArgs args);
+        public event SendCommandEventHandler SendCommand;
 
         #endregion
     }

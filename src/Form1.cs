@@ -50,7 +50,7 @@ namespace Terminal_SDI12
 
             // Placeholder at index 0. AtualizaListaCOMs relies on it being there.
             comboBoxPortaSerial.Items.Add("Selecione a porta");
-            SomeEvent += new NewListEntryEventHandler(HandleSomeEvent);
+            SendCommand += new SendCommandEventHandler(HandleSendCommand);
             Desabilita_Botoes += Botoes_OFF;
             Habilita_Botoes += Botoes_ON;
 
@@ -245,7 +245,7 @@ namespace Terminal_SDI12
             do
             {
                 this.SDI_Status = (int)SDIStatus.AddressQuery;
-                SomeEvent(this, new SerialEventArgs("?!"));
+                SendCommand(this, new SerialEventArgs("?!"));
                 ++i;
 
                 SDI_Conectado.WaitOne(500);
@@ -340,7 +340,7 @@ namespace Terminal_SDI12
 
                     case (int)SDIStatus.WaitServiceRequest:
                         this.Invoke(new Action(() => { timer_SDI.Enabled = false; }));
-                        SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "D0!"));
+                        SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "D0!"));
                         this.SDI_Status = (int)SDIStatus.Idle;
                         break;
                 }
@@ -366,7 +366,7 @@ namespace Terminal_SDI12
                     // are case-sensitive. The rest is uppercased, so "0m!" becomes "0M!". Empty
                     // text makes First() throw and nothing is sent. The text "ConfigMode" is never
                     // sent: it shows the Avançado button, and the field is still cleared.
-                    SomeEvent(this, new SerialEventArgs(textBox_Envio.Text.First().ToString() + textBox_Envio.Text.Substring(1).ToUpper()));
+                    SendCommand(this, new SerialEventArgs(textBox_Envio.Text.First().ToString() + textBox_Envio.Text.Substring(1).ToUpper()));
                 }
                 catch
                 {
@@ -382,7 +382,7 @@ namespace Terminal_SDI12
             try
             {
                 this.SDI_Status = (int)SDIStatus.AddressQuery;
-                SomeEvent(this, new SerialEventArgs("?!"));
+                SendCommand(this, new SerialEventArgs("?!"));
             }
             catch
             {
@@ -393,7 +393,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "!"));
+                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "!"));
             }
             catch
             {
@@ -404,7 +404,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "I!"));
+                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "I!"));
             }
             catch
             {
@@ -430,7 +430,7 @@ namespace Terminal_SDI12
 
                         char newaddress = input[0];
                         // Builds "aAb!" from the current address and the new one.
-                        SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "A" + newaddress + "!"));
+                        SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "A" + newaddress + "!"));
                     }
                     catch
                     {
@@ -448,7 +448,7 @@ namespace Terminal_SDI12
             try
             {
                 this.SDI_Status = (int)SDIStatus.Measurement;
-                SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "M!"));
+                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "M!"));
             }
             catch
             {
@@ -460,7 +460,7 @@ namespace Terminal_SDI12
             try
             {
                 this.SDI_Status = (int)SDIStatus.Concurrent;
-                SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "C!"));
+                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "C!"));
             }
             catch
             {
@@ -471,7 +471,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                SomeEvent(this, new SerialEventArgs("" + textBox_Endereco.Text + "D0!"));
+                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "D0!"));
             }
             catch
             {
@@ -542,7 +542,7 @@ namespace Terminal_SDI12
         {
             Avancado avancado = new Avancado(serialPort1);
             avancado.Show(this);
-            avancado.SomeEvent += new Avancado.NewListEntryEventHandler(HandleSomeEvent);
+            avancado.SendCommand += new Avancado.SendCommandEventHandler(HandleSendCommand);
         }
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace Terminal_SDI12
         /// Each send runs on its own task, so the break timing and retry delays do not block the
         /// UI. Sends from Form1 and from Avancado both arrive here.
         /// </summary>
-        public void HandleSomeEvent(object sender, SerialEventArgs e)
+        public void HandleSendCommand(object sender, SerialEventArgs e)
         {
             Task MandaSDITask = new Task(() => { Manda_SDI(e.Text); });
             MandaSDITask.Start();
@@ -681,7 +681,7 @@ namespace Terminal_SDI12
         {
             if (this.SDI_Status == (int)SDIStatus.Measurement || this.SDI_Status == (int)SDIStatus.Concurrent || this.SDI_Status == (int)SDIStatus.WaitServiceRequest)
             {
-                SomeEvent(this, new SerialEventArgs(textBox_Endereco.Text + "D0!"));
+                SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "D0!"));
             }
             this.SDI_Status = (int)SDIStatus.Idle;
             timer_SDI.Enabled = false;
@@ -1066,10 +1066,10 @@ namespace Terminal_SDI12
 
         #endregion
 
-        #region Some event
+        #region Send command
 
-        public delegate void NewListEntryEventHandler(object sender, SerialEventArgs args);
-        public event NewListEntryEventHandler SomeEvent;
+        public delegate void SendCommandEventHandler(object sender, SerialEventArgs args);
+        public event SendCommandEventHandler SendCommand;
 
         #endregion
     }
