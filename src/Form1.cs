@@ -268,14 +268,14 @@ namespace Terminal_SDI12
         /// </summary>
         private void serialPort1_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            string resposta_;
+            string resposta;
             SDI_Answer.Set();
             this.BeginInvoke(new Action(() => { this.Desabilita_Botoes?.Invoke(this, EventArgs.Empty); }));
 
             try
             {
-                resposta_ = serialPort1.ReadLine();
-                Task RecebeSDITask = new Task(() => { Recebe_SDI(resposta_); });
+                resposta = serialPort1.ReadLine();
+                Task RecebeSDITask = new Task(() => { Recebe_SDI(resposta); });
                 RecebeSDITask.Start();
                 // Wakes ConnectQuery early.
                 SDI_Conectado.Set();
