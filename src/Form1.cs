@@ -168,8 +168,8 @@ namespace Terminal_SDI12
                     // SDI-12 line settings: 1200 baud, 7 data bits, even parity, 1 stop bit.
                     serialPort1.BaudRate = 1200;
                     serialPort1.DataBits = 7;
-                    serialPort1.Parity = (Parity)Enum.Parse(typeof(Parity), "Even");
-                    serialPort1.StopBits = (StopBits)Enum.Parse(typeof(StopBits), "One");
+                    serialPort1.Parity = Parity.Even;
+                    serialPort1.StopBits = StopBits.One;
                     serialPort1.ReadTimeout = 500;
                     serialPort1.WriteTimeout = 500;
 
