@@ -340,7 +340,7 @@ namespace Terminal_SDI12
 
                     case (int)SDIStatus.WaitServiceRequest:
                         this.Invoke(new Action(() => { timer_SDI.Enabled = false; }));
-                        SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "D0!"));
+                        SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "D0!"));
                         this.SDI_Status = (int)SDIStatus.Idle;
                         break;
                 }
@@ -393,7 +393,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "!"));
+                SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "!"));
             }
             catch
             {
@@ -404,7 +404,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "I!"));
+                SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "I!"));
             }
             catch
             {
@@ -430,7 +430,7 @@ namespace Terminal_SDI12
 
                         char newaddress = input[0];
                         // Builds "aAb!" from the current address and the new one.
-                        SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "A" + newaddress + "!"));
+                        SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "A" + newaddress + "!"));
                     }
                     catch
                     {
@@ -448,7 +448,7 @@ namespace Terminal_SDI12
             try
             {
                 this.SDI_Status = (int)SDIStatus.Measurement;
-                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "M!"));
+                SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "M!"));
             }
             catch
             {
@@ -460,7 +460,7 @@ namespace Terminal_SDI12
             try
             {
                 this.SDI_Status = (int)SDIStatus.Concurrent;
-                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "C!"));
+                SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "C!"));
             }
             catch
             {
@@ -471,7 +471,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                SendCommand(this, new SerialEventArgs("" + textBox_Endereco.Text + "D0!"));
+                SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "D0!"));
             }
             catch
             {
