@@ -23,7 +23,7 @@ namespace Terminal_SDI12
         readonly Regex Endereco_SDI_Valido = new Regex(@"^([0-9a-zA-Z]{1})$");
 
         /// <summary>
-        /// Stored in SDI_Status as an int. Set by the button handlers before a command is sent, and
+        /// Held in SDI_Status. Set by the button handlers before a command is sent, and
         /// read when the reply arrives.
         /// </summary>
         public enum SDIStatus
@@ -34,7 +34,7 @@ namespace Terminal_SDI12
             Concurrent = 3,
             WaitServiceRequest = 4,
         };
-        private int SDI_Status;
+        private SDIStatus SDI_Status;
 
         private bool SDI_Connect;
         #endregion
@@ -244,7 +244,7 @@ namespace Terminal_SDI12
 
             do
             {
-                this.SDI_Status = (int)SDIStatus.AddressQuery;
+                this.SDI_Status = SDIStatus.AddressQuery;
                 SendCommand(this, new SerialEventArgs("?!"));
                 ++i;
 
@@ -311,17 +311,17 @@ namespace Terminal_SDI12
 
                 switch (this.SDI_Status)
                 {
-                    case (int)SDIStatus.AddressQuery:
+                    case SDIStatus.AddressQuery:
                         // The first character of the reply is the responding address. It is copied
                         // only if it is a single letter or digit.
                         if (Endereco_SDI_Valido.IsMatch(s.First().ToString()) == true)
                         {
                             textBox_Endereco?.Invoke(new Action(() => { textBox_Endereco.Text = s.First().ToString(); }));
                         }
-                        this.SDI_Status = (int)SDIStatus.Idle;
+                        this.SDI_Status = SDIStatus.Idle;
                         break;
 
-                    case (int)SDIStatus.Measurement:
+                    case SDIStatus.Measurement:
                         // Characters 1 to 3 of the measurement reply are the wait in seconds. For
                         // example, "00053" gives "005", so the timer is set to 5000 ms. A wait of
                         // "000" means the data is ready now, so the timer ticks at once.
@@ -329,19 +329,19 @@ namespace Terminal_SDI12
                         this.Invoke(new Action(() => { timer_SDI.Enabled = true; }));
                         // The next line received (the service request) makes the
                         // WaitServiceRequest branch ask for the data at once.
-                        this.SDI_Status = (int)SDIStatus.WaitServiceRequest;
+                        this.SDI_Status = SDIStatus.WaitServiceRequest;
                         break;
 
-                    case (int)SDIStatus.Concurrent:
+                    case SDIStatus.Concurrent:
                         timer_SDI.Interval = Math.Max(1, int.Parse(s.Substring(1, 3)) * 1000);
                         this.Invoke(new Action(() => { timer_SDI.Enabled = true; }));
                         // The status stays Concurrent, so only timer_SDI_Tick collects the data.
                         break;
 
-                    case (int)SDIStatus.WaitServiceRequest:
+                    case SDIStatus.WaitServiceRequest:
                         this.Invoke(new Action(() => { timer_SDI.Enabled = false; }));
                         SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "D0!"));
-                        this.SDI_Status = (int)SDIStatus.Idle;
+                        this.SDI_Status = SDIStatus.Idle;
                         break;
                 }
 
@@ -381,7 +381,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                this.SDI_Status = (int)SDIStatus.AddressQuery;
+                this.SDI_Status = SDIStatus.AddressQuery;
                 SendCommand(this, new SerialEventArgs("?!"));
             }
             catch
@@ -416,7 +416,7 @@ namespace Terminal_SDI12
             string input = textBox_Endereco.Text;
             // Set before sending so the reply's first character, the new address, is written into
             // the address box.
-            this.SDI_Status = (int)SDIStatus.AddressQuery;
+            this.SDI_Status = SDIStatus.AddressQuery;
 
             if (DialogResult.OK == ShowInputDialog(ref input))
             {
@@ -447,7 +447,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                this.SDI_Status = (int)SDIStatus.Measurement;
+                this.SDI_Status = SDIStatus.Measurement;
                 SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "M!"));
             }
             catch
@@ -459,7 +459,7 @@ namespace Terminal_SDI12
         {
             try
             {
-                this.SDI_Status = (int)SDIStatus.Concurrent;
+                this.SDI_Status = SDIStatus.Concurrent;
                 SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "C!"));
             }
             catch
@@ -679,11 +679,11 @@ namespace Terminal_SDI12
         /// </summary>
         private void timer_SDI_Tick(object sender, EventArgs e)
         {
-            if (this.SDI_Status == (int)SDIStatus.Measurement || this.SDI_Status == (int)SDIStatus.Concurrent || this.SDI_Status == (int)SDIStatus.WaitServiceRequest)
+            if (this.SDI_Status == SDIStatus.Measurement || this.SDI_Status == SDIStatus.Concurrent || this.SDI_Status == SDIStatus.WaitServiceRequest)
             {
                 SendCommand(this, new SerialEventArgs(textBox_Endereco.Text + "D0!"));
             }
-            this.SDI_Status = (int)SDIStatus.Idle;
+            this.SDI_Status = SDIStatus.Idle;
             timer_SDI.Enabled = false;
         }
 
